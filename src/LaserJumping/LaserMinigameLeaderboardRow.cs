@@ -31,7 +31,7 @@ namespace Multiplayer.Minigames.LaserJumping
             // Names are shown upper-case whatever case the caller passes.
             playerName.text = _name.ToUpper();
 
-            time.text = string.Format("{00:00:00.00}", _time);
+            time.text = string.Format("{0:00}:{1:00.00}", (int)(_time / 60), _time % 60);
         }
     }
 }
