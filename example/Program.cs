@@ -61,8 +61,8 @@ namespace Multiplayer.Example
         private static void Laser()
         {
             Console.WriteLine();
-            Console.WriteLine("== Laser jumping, on a dedicated server");
-            var map = Scenes.Laser(true, false);
+            Console.WriteLine("== Laser jumping, on a host");
+            var map = Scenes.Laser(true, true);
             var lasers = Scenes.Get<GameObject[]>(UnityEngine.Object.FindObjectOfType<LaserMinigame>(), "lasers");
             void Show(string step)
             {

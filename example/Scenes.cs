@@ -79,12 +79,12 @@ namespace Multiplayer.Example
         }
 
         /// <summary>
-        /// The track: four spawn points in a loop, each turned along the track, the game handler, and
-        /// the ground the wheels stand on.
+        /// The track: four spawn points in a loop, named in track order but made last first, each turned
+        /// along the track, the game handler, and the ground the wheels stand on.
         /// </summary>
         public static Collider Track(bool isServer, bool isClient)
         {
-            for (int i = 0; i < SpawnPoints.Length; i++)
+            for (int i = SpawnPoints.Length - 1; i >= 0; i--)
             {
                 var spawnpoint = new GameObject("SpawnPoint" + i) { tag = CarRollingOverCheck.SpawnpointTag };
                 spawnpoint.transform.position = SpawnPoints[i];

@@ -49,11 +49,11 @@ namespace Multiplayer.Tests
             Engine.Run(0.02f);
             Assert.All(Scenes.Wheels(car), w => Assert.Equal(0, w.brakeTorque));
 
-            // Before the race runs, input changes nothing.
+            // Before the race runs, input changes nothing and the car is held still.
             RacingTrackGameHandler.instance.gameRunning = false;
             Input.SetAxis("Vertical", -1);
             Engine.Run(0.02f);
-            Assert.Equal(50, car.rearLeftWheelCollider.motorTorque);
+            Assert.Equal(0, car.rearLeftWheelCollider.motorTorque);
         }
 
         [Theory]
@@ -179,9 +179,8 @@ namespace Multiplayer.Tests
             }
             Assert.False(lap.carRunning);
 
-            Input.SetAxis("Vertical", -1);
             Engine.Run(0.02f);
-            Assert.Equal(50, car.rearLeftWheelCollider.motorTorque);
+            Assert.All(Scenes.Wheels(car), w => Assert.Equal((0, 3000f), (w.motorTorque, w.brakeTorque)));
         }
 
         [Fact]
@@ -227,8 +226,9 @@ namespace Multiplayer.Tests
 
         [Theory]
         [InlineData(true, false, "10", "1111")]
+        [InlineData(true, true, "10", "1111")]
         [InlineData(false, true, "01", "0000")]
-        public void EndAnimationStartsTheLasersOnADedicatedServerOnly(bool isServer, bool isClient, string cameras, string lasers)
+        public void EndAnimationStartsTheLasersWhereTheServerRuns(bool isServer, bool isClient, string cameras, string lasers)
         {
             var map = Scenes.Laser(isServer, isClient);
             map.Init();

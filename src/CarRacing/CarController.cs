@@ -58,9 +58,15 @@ namespace Multiplayer.Minigames.CarRacing
 
         private void FixedUpdate()
         {
-            // No input is read until this car is running and the race has started, so cars stay
-            // still before the start.
-            if (!racingTrackLapScript.carRunning || !RacingTrackGameHandler.instance.gameRunning) return;
+            // No input is read until this car is running and the race has started; the car is held
+            // on its brakes, so cars stay still before the start and after the finish.
+            if (!racingTrackLapScript.carRunning || !RacingTrackGameHandler.instance.gameRunning)
+            {
+                verticalInput = 0f;
+                isBreaking = true;
+                HandleMotor();
+                return;
+            }
 
             GetInput();
             HandleMotor();

@@ -65,12 +65,12 @@ namespace Multiplayer.Minigames.CarRacing
 
         /// <summary>
         /// Ranks cars by laps done, then by the highest-index spawn point nearest to them, then by
-        /// distance to the following spawn point. This assumes the spawn point array is in track
-        /// order.
+        /// distance to the following spawn point. The spawn points are taken in name order, which
+        /// must be track order.
         /// </summary>
         void CalculatePlayerOrder()
         {
-            GameObject[] spawnpoints = GameObject.FindGameObjectsWithTag("RacingTrackSpawnPoint");
+            GameObject[] spawnpoints = GameObject.FindGameObjectsWithTag("RacingTrackSpawnPoint").OrderBy(x => x.name).ToArray();
 
             int FindNearestSpawnPoint(Transform objTransform)
             {

@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Multiplayer.Minigames.CarRacing
 {
     /// <summary>
-    /// Counts a car's laps on the server. The spawn points stand in track order, so a car whose nearest
-    /// point goes from the last to the first has done a lap.
+    /// Counts a car's laps on the server. The spawn points, in name order, stand in track order, so a
+    /// car whose nearest point goes from the last to the first has done a lap.
     /// </summary>
     public class RacingTrackLap : NetworkBehaviour
     {
@@ -21,7 +21,7 @@ namespace Multiplayer.Minigames.CarRacing
 
         private void Start()
         {
-            spawnpoints = GameObject.FindGameObjectsWithTag(CarRollingOverCheck.SpawnpointTag).Select(x => x.transform).ToArray();
+            spawnpoints = GameObject.FindGameObjectsWithTag(CarRollingOverCheck.SpawnpointTag).OrderBy(x => x.name).Select(x => x.transform).ToArray();
         }
 
         private void FixedUpdate()

@@ -78,8 +78,8 @@ namespace Multiplayer.Minigames.LaserJumping
         }
 
         /// <summary>
-        /// Does nothing on a client, so the end of the intro is decided by the server and passed on
-        /// to clients through the RPC.
+        /// Does nothing on a client that is not the server, so the end of the intro is decided by the
+        /// server (a host too) and passed on to clients through the RPC.
         /// </summary>
         public void EndAnimation()
         {
@@ -90,7 +90,7 @@ namespace Multiplayer.Minigames.LaserJumping
         /// only when the server says so.
         /// </summary>
         private void _EndAnimation(bool clientAllowed = false){
-            if(isClient && !clientAllowed){ return;}
+            if(isClient && !isServer && !clientAllowed){ return;}
 
             Debug.Log("game start");
             MainCamera.SetActive(true);
@@ -98,14 +98,14 @@ namespace Multiplayer.Minigames.LaserJumping
             LaserMinigameGameObject.GetComponent<LaserMinigame>().InitLasers();
             
             // Only the server sends the RPC; the client path never reaches it again, so it cannot
-            // loop.
+            // loop. A host has run it already as the server, so its RPC does nothing.
             if (isServer) EndAnimationOnClient();
         }
 
         [ClientRpc]
         private void EndAnimationOnClient()
         {
-            _EndAnimation(true);
+            if (!isServer) _EndAnimation(true);
         }
 
         /// <summary>
