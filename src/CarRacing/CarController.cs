@@ -11,7 +11,7 @@ namespace Multiplayer.Minigames.CarRacing
         private float horizontalInput;
         private float verticalInput;
         private float steerAngle;
-        private bool isBreaking;
+        private bool isBraking;
 
         [SerializeField] private float maxSteeringAngle = 30f;
         [SerializeField] private float motorForce = 50f;
@@ -42,13 +42,11 @@ namespace Multiplayer.Minigames.CarRacing
             // Setting the centre of mass from a child transform keeps the car from tipping as
             // easily as the default would.
             GetComponent<Rigidbody>().centerOfMass = centerOfMass.localPosition;
+            foreach (var wheel in GetComponentsInChildren<WheelCollider>())
             {
-                foreach (var wheel in GetComponentsInChildren<WheelCollider>())
-                {
-                    // Substep settings apply to every wheel collider under the car, not just the
-                    // four fields.
-                    wheel.ConfigureVehicleSubsteps(5, 12, 10);
-                }
+                // Substep settings apply to every wheel collider under the car, not just the
+                // four fields.
+                wheel.ConfigureVehicleSubsteps(5, 12, 10);
             }
         }
 
@@ -63,7 +61,7 @@ namespace Multiplayer.Minigames.CarRacing
             if (!racingTrackLapScript.carRunning || !RacingTrackGameHandler.instance.gameRunning)
             {
                 verticalInput = 0f;
-                isBreaking = true;
+                isBraking = true;
                 HandleMotor();
                 return;
             }
@@ -78,7 +76,7 @@ namespace Multiplayer.Minigames.CarRacing
         {
             horizontalInput = Input.GetAxis("Horizontal");
             verticalInput = Input.GetAxis("Vertical");
-            isBreaking = Input.GetKey(KeyCode.Space);
+            isBraking = Input.GetKey(KeyCode.Space);
             
         }
 
@@ -110,7 +108,7 @@ namespace Multiplayer.Minigames.CarRacing
 
             // The fixed brake torque goes to all four wheels; releasing Space sets it back to 0,
             // or the brakes would stay on.
-            var brakeForce = isBreaking ? 3000f : 0f;
+            var brakeForce = isBraking ? 3000f : 0f;
             frontLeftWheelCollider.brakeTorque = brakeForce;
             frontRightWheelCollider.brakeTorque = brakeForce;
             rearLeftWheelCollider.brakeTorque = brakeForce;
