@@ -8,7 +8,6 @@ namespace Multiplayer.Minigames.CarRacing
     /// </summary>
     public class EnableWheelPhysicsMaterial : MonoBehaviour
     {
-        bool e;
         WheelCollider wheel;
 
         void Start()
