@@ -70,7 +70,7 @@ namespace Multiplayer.Minigames.CarRacing
         /// </summary>
         void CalculatePlayerOrder()
         {
-            GameObject[] spawnpoints = GameObject.FindGameObjectsWithTag("RacingTrackSpawnPoint").OrderBy(x => x.name).ToArray();
+            GameObject[] spawnpoints = GameObject.FindGameObjectsWithTag(CarRollingOverCheck.SpawnpointTag).OrderBy(x => x.name).ToArray();
 
             int FindNearestSpawnPoint(Transform objTransform)
             {
@@ -123,7 +123,7 @@ namespace Multiplayer.Minigames.CarRacing
                 }
             }
             
-            // Collect all unqiue lap counts
+            // Collect all unique lap counts
             Dictionary<int, Dictionary<int, List<RacingTrackLap>>> lapCountsDictionary = new Dictionary<int, Dictionary<int, List<RacingTrackLap>>>();
             foreach ( RacingTrackLap raceCar in raceCars){
                 if (!lapCountsDictionary.ContainsKey(raceCar.lapsDone))
