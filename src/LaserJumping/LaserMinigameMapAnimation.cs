@@ -32,9 +32,9 @@ namespace Multiplayer.Minigames.LaserJumping
         /// <summary>
         /// The index must be within Arcs, or the array access throws.
         /// </summary>
-        public void EnableArc(int a)
+        public void EnableArc(int index)
         {
-            Arcs[a].SetActive(true);
+            Arcs[index].SetActive(true);
         }
 
         public void EnableAllArcs()
@@ -72,9 +72,9 @@ namespace Multiplayer.Minigames.LaserJumping
         /// Drives the game master's Animator through its integer "Anim" parameter; the value has to
         /// match a transition set up in that Animator.
         /// </summary>
-        public void SwitchAnimationSymeToGameMaster(int a)
+        public void SwitchAnimationSymeToGameMaster(int anim)
         {
-            SymetoGameMaster.GetComponent<Animator>().SetInteger("Anim", a);
+            SymetoGameMaster.GetComponent<Animator>().SetInteger("Anim", anim);
         }
 
         /// <summary>
